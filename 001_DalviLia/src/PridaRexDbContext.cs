@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using Microsoft.EntityFrameworkCore;
 using DalviLia.repositories.appointment;
 using DalviLia.repositories.company;
@@ -29,7 +30,8 @@ namespace DalviLia
             var appFolder = Environment.GetFolderPath(
                 Environment.SpecialFolder.ApplicationData);
 
-            options.UseSqlite($"Data Source={appFolder + @"\sqlitedemo.db"}");
+            Directory.CreateDirectory(appFolder);
+            options.UseSqlite($"Data Source={Path.Combine(appFolder, "sqlitedemo.db")}");
         }
     }
 }

@@ -5,8 +5,6 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.JSInterop;
 using DalviLia.repositories.appointment;
 using DalviLia.repositories.company;
-using DalviLia.repositories.type;
-using DalviLia.repositories.user;
 
 namespace BradaRex.Pages
 {
