@@ -1,0 +1,80 @@
+using System;
+using System.Linq;
+using BradaRex.Pages;
+using Bunit;
+using DalviLia.repositories.color;
+using DalviLia.repositories.company;
+using DalviLia.repositories.project;
+using DalviLia.repositories.settings;
+using Microsoft.AspNetCore.Components;
+using Xunit;
+
+namespace BradaRex.Tests
+{
+    /// <summary>
+    /// Renders the pages with the program's own service registrations and uses them as a user
+    /// would, through the stand-in's plain HTML.
+    /// </summary>
+    public class PageTests : IDisposable
+    {
+        private readonly BunitContext _context = new BunitContext();
+
+        public PageTests()
+        {
+            TestDatabase.Fresh();
+            Startup.AddAppServices(_context.Services);
+        }
+
+        public void Dispose() => _context.Dispose();
+
+        private static void Click(IRenderedComponent<IComponent> page, string text, int index = 0) =>
+            page.FindAll("button").Where(x => x.TextContent == text).ElementAt(index).Click();
+
+        [Fact]
+        public void Companies_grid_inserts_updates_and_deletes()
+        {
+            var page = _context.Render<Companies>();
+            var repository = new CompanyRepository();
+
+            Click(page, "New");
+            page.FindAll("td input")[0].Change("Acme");
+            page.FindAll("td input")[1].Change("Tools");
+            Click(page, "Save");
+            Assert.Equal(("Acme", "Tools"), repository.GetAll().Select(x => (x.Name, x.Description)).Single());
+
+            Click(page, "Edit");
+            page.FindAll("td input")[1].Change("Tools and more");
+            Click(page, "Save");
+            Assert.Equal(("Acme", "Tools and more"), repository.GetAll().Select(x => (x.Name, x.Description)).Single());
+            Assert.Contains("Tools and more", page.Markup);
+
+            Click(page, "Delete");
+            Assert.Empty(repository.GetAll());
+            Assert.DoesNotContain("Acme", page.Markup);
+        }
+
+        [Fact]
+        public void Projects_grid_inserts_with_the_proposed_company_and_colour()
+        {
+            var companies = new CompanyRepository();
+            companies.Insert(new Company { Name = "Acme" });
+            var globex = new Company { Name = "Globex" };
+            companies.Insert(globex);
+            var settings = new SettingsRepository();
+            var settingsData = settings.Load();
+            settingsData.LastSelectedCompany = globex.Id;
+            settings.Save(settingsData);
+
+            var page = _context.Render<Projects>();
+            Click(page, "New");
+            page.FindAll("td input")[0].Change("Website");
+            Click(page, "Save");
+
+            var project = new ProjectRepository(new ColorRepository()).GetAll().Single();
+            Assert.Equal(("Website", globex.Id), (project.Name, project.CompanyId));
+            Assert.Contains(new ColorRepository().GetAll(), x => x.Id == project.ColorId);
+            Assert.Equal(globex.Id, settings.Load().LastSelectedCompany);
+            Assert.Contains("Globex", page.Find("tbody").TextContent);
+        }
+    }
+}
