@@ -42,7 +42,7 @@ namespace DevExpress.Blazor
             DateTime.TryParseExact(text, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out var date) ? date + value.TimeOfDay : value;
 
         protected static DateTime WithTime(DateTime value, string text) =>
-            TimeSpan.TryParseExact(text, @"hh\:mm", CultureInfo.InvariantCulture, out var time) ? value.Date + time : value;
+            TimeSpan.TryParse(text, CultureInfo.InvariantCulture, out var time) ? value.Date + time : value;
     }
 
     public class DxSchedulerSubjectFormLayoutItem : SchedulerFormItemBase

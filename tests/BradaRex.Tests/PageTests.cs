@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using BradaRex.Pages;
 using Bunit;
+using DalviLia.repositories.appointment;
 using DalviLia.repositories.color;
 using DalviLia.repositories.company;
 using DalviLia.repositories.project;
@@ -75,6 +76,37 @@ namespace BradaRex.Tests
             Assert.Contains(new ColorRepository().GetAll(), x => x.Id == project.ColorId);
             Assert.Equal(globex.Id, settings.Load().LastSelectedCompany);
             Assert.Contains("Globex", page.Find("tbody").TextContent);
+        }
+    
+        [Fact]
+        public void Calendar_creates_updates_and_deletes_an_appointment()
+        {
+            new CompanyRepository().Insert(new Company { Name = "Acme" });
+            var projects = new ProjectRepository(new ColorRepository());
+            projects.Insert(new Project { Name = "Website", CompanyId = 1 });
+            var support = new Project { Name = "Support", CompanyId = 1 };
+            projects.Insert(support);
+            var appointments = new AppointmentRepository();
+
+            var page = _context.Render<Pages.Index>();
+            page.FindAll("tbody tr").First(x => x.QuerySelector("th").TextContent == "10:00").QuerySelector("td").Click();
+            page.Find(".dxscheduler-form input").Change("Write report");
+            page.Find(".dxscheduler-form select").Change("1");
+            Click(page, "Save");
+
+            var stored = appointments.GetAll().Single();
+            Assert.Equal(("Write report", support.Id, DateTime.Today.AddHours(10)), (stored.Caption, stored.Label, stored.StartDate));
+            Assert.Equal(support.Id, new SettingsRepository().Load().LastSelectedProject);
+
+            page.Find(".appointment").Click();
+            page.FindAll(".dxscheduler-form input[type=time]")[1].Change("12:00:00");
+            Click(page, "Save");
+            Assert.Equal(DateTime.Today.AddHours(12), appointments.GetAll().Single().EndDate);
+            Assert.Contains("2h", page.Find(".appointment").TextContent);
+
+            page.Find(".appointment").Click();
+            Click(page, "Delete");
+            Assert.Empty(appointments.GetAll());
         }
     }
 }
