@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using BradaRex.Pages;
 using Bunit;
@@ -8,6 +9,7 @@ using DalviLia.repositories.company;
 using DalviLia.repositories.project;
 using DalviLia.repositories.settings;
 using Microsoft.AspNetCore.Components;
+using OfficeOpenXml;
 using Xunit;
 
 namespace BradaRex.Tests
@@ -20,9 +22,11 @@ namespace BradaRex.Tests
     {
         private readonly BunitContext _context = new BunitContext();
 
+        private readonly string _folder;
+
         public PageTests()
         {
-            TestDatabase.Fresh();
+            _folder = TestDatabase.Fresh();
             Startup.AddAppServices(_context.Services);
         }
 
@@ -107,6 +111,37 @@ namespace BradaRex.Tests
             page.Find(".appointment").Click();
             Click(page, "Delete");
             Assert.Empty(appointments.GetAll());
+        }
+    
+        [Fact]
+        public void Settings_saves_a_changed_work_day_start()
+        {
+            var page = _context.Render<Settings>();
+            // The quarters list has one entry per 15 minutes, so entry 32 is 08:00.
+            page.FindAll("select")[0].Change("32");
+            Assert.Equal(32, new SettingsRepository().Load().WorkDayStart);
+        }
+
+        [Fact]
+        public void Export_outside_electron_writes_the_chosen_period()
+        {
+            new CompanyRepository().Insert(new Company { Name = "Acme" });
+            new ProjectRepository(new ColorRepository()).Insert(new Project { Name = "Website", CompanyId = 1 });
+            var appointments = new AppointmentRepository();
+            appointments.Insert(new Appointment { Caption = "In", Label = 1, StartDate = new DateTime(2026, 12, 2, 9, 0, 0), EndDate = new DateTime(2026, 12, 2, 10, 0, 0) });
+            appointments.Insert(new Appointment { Caption = "Out", Label = 1, StartDate = new DateTime(2026, 11, 2, 9, 0, 0), EndDate = new DateTime(2026, 11, 2, 10, 0, 0) });
+            Directory.SetCurrentDirectory(_folder);
+
+            var page = _context.Render<Export>();
+            page.FindAll("input[type=date]")[0].Change("2026-12-01");
+            page.FindAll("input[type=date]")[1].Change("2026-12-31");
+            Click(page, "Export");
+
+            Assert.Equal(new DateTime(2026, 12, 1), new SettingsRepository().Load().ExportData.ExportFrom);
+            using var package = new ExcelPackage(new FileInfo(Path.Combine(_folder, "export.xlsx")));
+            var tasks = package.Workbook.Worksheets["Tasks"];
+            Assert.Equal("In", tasks.Cells[2, 6].Value);
+            Assert.Null(tasks.Cells[3, 6].Value);
         }
     }
 }

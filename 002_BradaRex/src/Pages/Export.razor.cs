@@ -7,6 +7,7 @@ using DalviLia.repositories.appointment;
 using DalviLia.repositories.settings;
 using DalviLia.repositories.settings.models;
 using DalviLia.services.dialog;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 
@@ -68,7 +69,7 @@ namespace BradaRex.Pages
             {
                 // Outside Electron no save dialog is available, so the file goes to a fixed name
                 // and no status text is shown.
-                AppointmentExporterExcel.Export(AppointmentRepository.GetAll().OrderBy(x => x.StartDate).ToList(), "export.xlsx");
+                AppointmentExporterExcel.Export(GetAppointmentsOfPeriod(), "export.xlsx");
             }
             
         }
@@ -82,9 +83,8 @@ namespace BradaRex.Pages
                 if (!string.IsNullOrEmpty(fileName))
                 {
                     UpdateStatusText("Start write file: " + fileName);
-                    // Every appointment is exported, sorted by start date; the chosen period is
-                    // not applied here.
-                    AppointmentExporterExcel.Export(AppointmentRepository.GetAll().OrderBy(x => x.StartDate).ToList(), fileName);
+                    // The appointments of the chosen period are exported, sorted by start date.
+                    AppointmentExporterExcel.Export(GetAppointmentsOfPeriod(), fileName);
                     UpdateStatusText("End write file: " + fileName);
                 }
                 else
@@ -97,6 +97,11 @@ namespace BradaRex.Pages
                 UpdateStatusText("ERROR writing: " + ex.Message);
             }
 
+        }
+
+        private List<Appointment> GetAppointmentsOfPeriod()
+        {
+            return AppointmentRepository.GetAll(_exportData.ExportFrom, _exportData.ExportTo).OrderBy(x => x.StartDate).ToList();
         }
 
         private void UpdateStatusText(string text)

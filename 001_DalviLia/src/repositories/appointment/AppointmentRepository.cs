@@ -113,6 +113,12 @@ namespace DalviLia.repositories.appointment
             };
         }
 
+        public List<Appointment> GetAll(DateTime from, DateTime to)
+        {
+            // The same whole-day range as AppointmentRepository.GetAll(from, to).
+            return GetAll().Where(x => x.StartDate >= from.Date && x.StartDate < to.Date.AddDays(1)).ToList();
+        }
+
         public void Insert(Appointment appointment)
         {
             throw new NotImplementedException();

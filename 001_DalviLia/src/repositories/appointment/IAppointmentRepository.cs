@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 namespace DalviLia.repositories.appointment
@@ -8,6 +9,7 @@ namespace DalviLia.repositories.appointment
     public interface IAppointmentRepository
     {
         List<Appointment> GetAll();
+        List<Appointment> GetAll(DateTime from, DateTime to);
         void Insert(Appointment appointment);
         void Update(Appointment appointment);
         void Delete(long Id);
