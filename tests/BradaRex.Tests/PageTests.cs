@@ -32,8 +32,8 @@ namespace BradaRex.Tests
 
         public void Dispose() => _context.Dispose();
 
-        private static void Click(IRenderedComponent<IComponent> page, string text, int index = 0) =>
-            page.FindAll("button").Where(x => x.TextContent == text).ElementAt(index).Click();
+        private static void Click(IRenderedComponent<IComponent> page, string text) =>
+            page.FindAll("button").First(x => x.TextContent == text).Click();
 
         [Fact]
         public void Companies_grid_inserts_updates_and_deletes()

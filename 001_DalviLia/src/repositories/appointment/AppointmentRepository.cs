@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.Linq;
+using System.Linq.Expressions;
 
 namespace DalviLia.repositories.appointment
 {
@@ -33,12 +34,19 @@ namespace DalviLia.repositories.appointment
         public List<Appointment> GetAll(DateTime from, DateTime to)
         {
             using var dbContext = new PridaRexDbContext();
-            // Times are cut to whole days and the end day is included. From Monday 14:00 to
-            // Wednesday 09:00 matches StartDate from Monday 00:00 up to, but not including,
-            // Thursday 00:00. Only StartDate is tested, so an appointment that starts before the
-            // range is left out.
-            return dbContext.Appointments.Where(x => x.StartDate >= from.Date && x.StartDate < to.Date.AddDays(1))
+            return dbContext.Appointments.Where(StartsInPeriod(from, to))
                 .ToList();
+        }
+
+        /// <summary>
+        /// Times are cut to whole days and the end day is included. From Monday 14:00 to
+        /// Wednesday 09:00 matches StartDate from Monday 00:00 up to, but not including,
+        /// Thursday 00:00. Only StartDate is tested, so an appointment that starts before the
+        /// range is left out.
+        /// </summary>
+        internal static Expression<Func<Appointment, bool>> StartsInPeriod(DateTime from, DateTime to)
+        {
+            return x => x.StartDate >= from.Date && x.StartDate < to.Date.AddDays(1);
         }
 
         public void Insert(Appointment appointment)
@@ -115,8 +123,7 @@ namespace DalviLia.repositories.appointment
 
         public List<Appointment> GetAll(DateTime from, DateTime to)
         {
-            // The same whole-day range as AppointmentRepository.GetAll(from, to).
-            return GetAll().Where(x => x.StartDate >= from.Date && x.StartDate < to.Date.AddDays(1)).ToList();
+            return GetAll().AsQueryable().Where(AppointmentRepository.StartsInPeriod(from, to)).ToList();
         }
 
         public void Insert(Appointment appointment)
