@@ -30,8 +30,6 @@ namespace DevExpress.Blazor
         protected override void OnInitialized() => Grid.AddColumn(this);
 
         public void Dispose() => Grid.RemoveColumn(this);
-
-        internal static object ReadProperty(object item, string name) => item?.GetType().GetProperty(name)?.GetValue(item);
     }
 
     public class DxDataGridCommandColumn : DataGridColumnBase

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Microsoft.AspNetCore.Components;
+using static DevExpress.Blazor.PropertyReader;
 
 namespace DevExpress.Blazor
 {
@@ -22,18 +23,18 @@ namespace DevExpress.Blazor
             AppointmentsSource.Cast<object>().Select(source => new DxSchedulerAppointmentItem
             {
                 SourceObject = source,
-                Start = (DateTime)Read(source, AppointmentMappings.Start),
-                End = (DateTime)Read(source, AppointmentMappings.End),
-                Subject = (string)Read(source, AppointmentMappings.Subject),
-                LabelId = Read(source, AppointmentMappings.LabelId),
-                Location = (string)Read(source, AppointmentMappings.Location)
+                Start = (DateTime)ReadProperty(source, AppointmentMappings.Start),
+                End = (DateTime)ReadProperty(source, AppointmentMappings.End),
+                Subject = (string)ReadProperty(source, AppointmentMappings.Subject),
+                LabelId = ReadProperty(source, AppointmentMappings.LabelId),
+                Location = (string)ReadProperty(source, AppointmentMappings.Location)
             }).ToList();
 
         internal List<DxSchedulerAppointmentLabelItem> GetLabels() =>
             AppointmentLabelsSource.Cast<object>().Select(source => new DxSchedulerAppointmentLabelItem
             {
-                Id = Read(source, AppointmentLabelMappings.Id),
-                Caption = Convert.ToString(Read(source, AppointmentLabelMappings.Caption))
+                Id = ReadProperty(source, AppointmentLabelMappings.Id),
+                Caption = Convert.ToString(ReadProperty(source, AppointmentLabelMappings.Caption))
             }).ToList();
 
         /// <summary>
@@ -57,8 +58,6 @@ namespace DevExpress.Blazor
         }
 
         internal void Remove(DxSchedulerAppointmentItem item) => ((IList)AppointmentsSource).Remove(item.SourceObject);
-
-        private static object Read(object source, string name) => name == null ? null : source.GetType().GetProperty(name)?.GetValue(source);
 
         private static void Write(object source, string name, object value)
         {
