@@ -62,6 +62,16 @@ namespace BradaRex.Tests
         }
 
         [Fact]
+        public void An_appointment_of_a_deleted_project_stays_on_the_tasks_sheet()
+        {
+            _exporter.Export(new List<Appointment> { At(1, 1, 9, 60, "Gone") }, _file);
+
+            using var package = new ExcelPackage(new FileInfo(_file));
+            Assert.Equal("Tasks", package.Workbook.Worksheets.Single().Name);
+            Assert.Equal("Gone", package.Workbook.Worksheets["Tasks"].Cells[2, 6].Value);
+        }
+
+        [Fact]
         public void A_locked_file_is_not_written()
         {
             using var locked = new FileStream(_file, FileMode.Create, FileAccess.Write, FileShare.None);

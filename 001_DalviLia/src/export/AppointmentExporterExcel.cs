@@ -45,7 +45,7 @@ namespace DalviLia.export
                 File.Delete(outFile);
             }
 
-            var excelPackage = new ExcelPackage(file);
+            using var excelPackage = new ExcelPackage(file);
 
             // The overview sheet is added first, which keeps "Tasks" as the first tab.
             CreateAllWorkSheet(excelPackage, appointments);
@@ -114,9 +114,13 @@ namespace DalviLia.export
             var groups = appointments.OrderBy(x => x.StartDate).GroupBy(x => x.Label,x => x, (projectId, groupedAppointments) => new {  ProjectId = projectId, Appointments = groupedAppointments });
             foreach (var group in groups)
             {
-                // Get is called with the label; the resulting project is used directly, so a label
-                // with no project makes CreateProjectWorksheet fail on project.Name.
+                // Get is called with the label; a label with no project, such as a deleted one,
+                // gets no sheet of its own, and its appointments stay on the "Tasks" sheet.
                 var project = _projectRepository.Get(group.ProjectId);
+                if (project == null)
+                {
+                    continue;
+                }
                 CreateProjectWorksheet(excelPackage, project, group.Appointments.ToList());
             }
         }
