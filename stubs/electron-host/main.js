@@ -12,7 +12,7 @@ const path = require('path');
 const readline = require('readline');
 
 const program = process.argv[2] ||
-    path.join(__dirname, '..', '..', '002_BradaRex', 'src', 'bin', 'Debug', 'net10.0', 'BradaRex.dll');
+    path.join(__dirname, '..', '..', 'BradaRex', 'bin', 'Debug', 'net10.0', 'BradaRex.dll');
 
 function freePort() {
     return new Promise((resolve, reject) => {
