@@ -65,7 +65,7 @@ namespace BradaRex.Pages
             builder.AddAttribute(5, "AppointmentUpdated", new Action<DxSchedulerAppointmentItem>(async e => await AppointmentUpdated(e)));
             builder.AddAttribute(6, "AppointmentRemoved", new Action<DxSchedulerAppointmentItem>(async e => await AppointmentRemoved(e)));
             builder.AddAttribute(7, "AppointmentFormShowing", EventCallback.Factory.Create<SchedulerAppointmentFormEventArgs>(this, OnAppointmentFormShowing));
-            builder.AddAttribute(8, "InnerComponentSizeMode", (SizeMode?)SizeMode.Small);
+            builder.AddAttribute(8, "InnerComponentSizeMode", SizeMode.Small);
             builder.AddAttribute(9, "AppointmentFormLayout", (RenderFragment<SchedulerAppointmentFormInfo>)BuildAppointmentForm);
             builder.AddAttribute(10, "AppointmentCompactFormLayout", (RenderFragment<SchedulerAppointmentFormInfo>)BuildAppointmentForm);
             builder.AddAttribute(11, "Views", (RenderFragment)BuildViews);

@@ -32,7 +32,7 @@ namespace BradaRex.Pages
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
             builder.OpenComponent<DxFormLayout>(0);
-            builder.AddAttribute(1, "Data", (object)_settingsData);
+            builder.AddAttribute(1, "Data", _settingsData);
             builder.AddAttribute(2, "ItemUpdating", EventCallback.Factory.Create<KeyValuePair<string, object>>(this,
                 pair => OnItemUpdating(pair.Key, pair.Value)));
             // The form items bind by field name against _settingsData, so these field strings must

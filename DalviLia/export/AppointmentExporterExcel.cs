@@ -202,8 +202,8 @@ namespace DalviLia.export
             }
             try
             {
-                var stream = new FileInfo(file);
-                using (var fStream = stream.Open(FileMode.Open, FileAccess.Read, FileShare.None))
+                var fileInfo = new FileInfo(file);
+                using (var fStream = fileInfo.Open(FileMode.Open, FileAccess.Read, FileShare.None))
                 {
                     fStream.Close();
                 }
